@@ -115,7 +115,7 @@ namespace ReportPlugin
                 // literal, so it is kept as is and consumes no parameter; once parameters run out,
                 // further '?' are kept too.
                 if (
-                    sqlSplitParameters[i].Count(
+                    string.Concat(sqlSplitParameters.Take(i + 1)).Count(
                         c => c == '\'')%
                     2 != 0 || counter >= sqlParameters.Count)
                 {

@@ -1284,6 +1284,7 @@ namespace GraphicPlugin
             this.Name = "MainForm";
             this.Text = "Анализ данных телеметрии";
             this.Load += new System.EventHandler(this.MainForm_Load);
+            this.Shown += new System.EventHandler(this.MainForm_Shown);
             this.Click += new System.EventHandler(this.MainForm_Click);
             ((System.ComponentModel.ISupportInitialize)(this.chart1)).EndInit();
             this.ResumeLayout(false);

@@ -23,6 +23,13 @@ namespace PluginHost
                 Console.Error.WriteLine("Usage: PluginHost.exe <plugin dll> <main folder> <N | info N | settings> [Name=Value ...]");
                 return 2;
             }
+            string pluginFolder = Path.GetDirectoryName(Path.GetFullPath(args[0]));
+            // The plugin's own dependencies are looked up beside it, whatever version is asked for.
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string file = Path.Combine(pluginFolder, new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
             var assembly = Assembly.LoadFrom(Path.GetFullPath(args[0]));
             var type = assembly.GetTypes().First(t => typeof(IMirevelPlugin).IsAssignableFrom(t) && !t.IsAbstract);
             var plugin = (IMirevelPlugin)Activator.CreateInstance(type);

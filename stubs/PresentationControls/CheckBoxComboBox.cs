@@ -1,0 +1,105 @@
+// Stand-in for a third-party control: a combo box whose drop-down shows a check box per item. The
+// box's text lists the checked items; checking or unchecking raises CheckBoxCheckedChanged.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace PresentationControls
+{
+    public class CheckBoxProperties
+    {
+        public Color ForeColor { get; set; }
+    }
+
+    public class CheckBoxComboBoxItem : CheckBox
+    {
+        public CheckBoxComboBoxItem(object comboBoxItem)
+        {
+            ComboBoxItem = comboBoxItem;
+            Text = Convert.ToString(comboBoxItem);
+            AutoSize = true;
+        }
+
+        public object ComboBoxItem { get; private set; }
+    }
+
+    public class CheckBoxComboBox : ComboBox
+    {
+        private readonly List<CheckBoxComboBoxItem> _checkBoxItems = new List<CheckBoxComboBoxItem>();
+        private readonly ToolStripDropDown _dropDown = new ToolStripDropDown { AutoSize = true };
+
+        public CheckBoxComboBox()
+        {
+            CheckBoxProperties = new CheckBoxProperties();
+            DrawMode = DrawMode.OwnerDrawFixed;
+            _dropDown.Closed += (s, e) => OnDropDownClosed(EventArgs.Empty);
+        }
+
+        public CheckBoxProperties CheckBoxProperties { get; set; }
+        public string DisplayMemberSingleItem { get; set; }
+
+        public event EventHandler CheckBoxCheckedChanged;
+
+        /// <summary>One check box per item of Items, in the same order.</summary>
+        public List<CheckBoxComboBoxItem> CheckBoxItems
+        {
+            get
+            {
+                var items = Items.Cast<object>().ToList();
+                _checkBoxItems.RemoveAll(c => !items.Contains(c.ComboBoxItem));
+                for (int i = 0; i < items.Count; i++)
+                {
+                    if (i < _checkBoxItems.Count && _checkBoxItems[i].ComboBoxItem == items[i])
+                        continue;
+                    var checkBox = _checkBoxItems.FirstOrDefault(c => c.ComboBoxItem == items[i]);
+                    if (checkBox == null)
+                    {
+                        checkBox = new CheckBoxComboBoxItem(items[i]) { ForeColor = CheckBoxProperties.ForeColor };
+                        checkBox.CheckedChanged += (s, e) => { Invalidate(); OnCheckBoxCheckedChanged(s, e); };
+                    }
+                    else
+                        _checkBoxItems.Remove(checkBox);
+                    _checkBoxItems.Insert(i, checkBox);
+                }
+                return _checkBoxItems;
+            }
+        }
+
+        /// <summary>The checked items, comma separated.</summary>
+        public override string Text
+        {
+            get { return string.Join(", ", CheckBoxItems.Where(c => c.Checked).Select(c => c.Text)); }
+            set { }
+        }
+
+        protected virtual void OnCheckBoxCheckedChanged(object sender, EventArgs e)
+        {
+            if (CheckBoxCheckedChanged != null)
+                CheckBoxCheckedChanged(sender, e);
+        }
+
+        /// <summary>Opens the check boxes in place of the plain list.</summary>
+        protected override void OnDropDown(EventArgs e)
+        {
+            base.OnDropDown(e);
+            BeginInvoke((MethodInvoker)delegate
+            {
+                DroppedDown = false;
+                _dropDown.Items.Clear();
+                var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true, Width = Width, Height = Math.Max(40, DropDownHeight) };
+                panel.Controls.AddRange(CheckBoxItems.ToArray());
+                _dropDown.Items.Add(new ToolStripControlHost(panel) { AutoSize = false, Size = panel.Size });
+                _dropDown.Show(this, 0, Height);
+            });
+        }
+
+        protected override void OnDrawItem(DrawItemEventArgs e)
+        {
+            e.DrawBackground();
+            string text = (e.State & DrawItemState.ComboBoxEdit) != 0 || e.Index < 0 ? Text : Convert.ToString(Items[e.Index]);
+            TextRenderer.DrawText(e.Graphics, text, Font, e.Bounds, ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+        }
+    }
+}

@@ -84,7 +84,7 @@ namespace Tests
         public void SettingsDialogReturnsZero()
         {
             int result = -1;
-            var seen = Ui.AnswerDialogs(() => result = _plugin.ShowSettings());
+            var seen = Ui.AnswerDialogs(() => result = _plugin.ShowSettings(), "");
             Assert.Single(seen);
             Assert.Equal(0, result);
         }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -25,23 +27,19 @@ namespace Tests
         }
 
         /// <summary>
-        /// Calls act on each modal window (a form or message box) that opens while run runs, then
-        /// closes it; returns the titles of the windows seen.
+        /// Closes each modal window with one of the given titles (a message box's caption) that
+        /// opens while run runs; returns the titles seen, in order.
         /// </summary>
-        public static System.Collections.Generic.List<string> AnswerDialogs(Action run, Action<Form> act = null)
+        public static List<string> AnswerDialogs(Action run, params string[] titles)
         {
-            var seen = new System.Collections.Generic.List<string>();
-            var known = new System.Collections.Generic.HashSet<Form>();
-            foreach (Form f in Application.OpenForms) known.Add(f);
+            var seen = new List<string>();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form form in Application.OpenForms)
                 {
-                    if (known.Contains(form) || !form.Modal) continue;
-                    known.Add(form);
+                    if (!form.Modal || !titles.Contains(form.Text)) continue;
                     seen.Add(form.Text);
-                    if (act != null) act(form);
                     form.Close();
                     break;
                 }

@@ -8,7 +8,7 @@ using System.IO;
 using Timer = System.Threading.Timer;
 using System.Net.Sockets;
 using System.Text;
-using GraphPlugin.SettingsN;
+using GraphicPlugin.SettingsN;
 using System.Xml;
 using System.Linq;
 using System.Collections.Generic;

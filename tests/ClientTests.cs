@@ -33,11 +33,11 @@ namespace Tests
             Directory.Delete(_folder, true);
         }
 
-        private int StartService(params string[] tasks)
+        private int StartService(int seconds, params string[] tasks)
         {
             int port = SensorDataFixture.FreePort();
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TaskService.exe");
-            _services.Add(Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port + " --seconds 1 " + string.Join(" ", tasks))
+            _services.Add(Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port + " --seconds " + seconds + " " + string.Join(" ", tasks))
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
@@ -84,7 +84,7 @@ namespace Tests
         [Fact]
         public void StartsAndConnects()
         {
-            var client = OpenClient(StartService());
+            var client = OpenClient(StartService(1));
             Assert.EndsWith("Загрузчик данных - Клиент", client.Text);
             Assert.Equal("Соединение установлено.", Status(client));
             var button = Field<Button>(client, "connectButton");
@@ -95,7 +95,7 @@ namespace Tests
         [Fact]
         public void ShowsTasksAsTheServiceRunsThem()
         {
-            var client = OpenClient(StartService("A", "B"));
+            var client = OpenClient(StartService(3, "A", "B"));
             var label = Field<Label>(client, "label1");
             Assert.True(Ui.WaitFor(() => Items(client, "listView1").SequenceEqual(new[] { "A|Выполнение", "B|Ожидание" }) && label.Text == "A"));
             Assert.True(Ui.WaitFor(() => Items(client, "listView2").SequenceEqual(new[] { "A|Успех" }) && label.Text == "B"));
@@ -108,7 +108,7 @@ namespace Tests
         [Fact]
         public void DisconnectsAndReconnects()
         {
-            var client = OpenClient(StartService("A"));
+            var client = OpenClient(StartService(1, "A"));
             var button = Field<Button>(client, "connectButton");
             Assert.True(Ui.WaitFor(() => Items(client, "listView1").Length + Items(client, "listView2").Length == 1));
             button.PerformClick();
@@ -126,8 +126,8 @@ namespace Tests
         [Fact]
         public void SettingsDialogSavesPortAndReconnects()
         {
-            var client = OpenClient(StartService("First"));
-            int newPort = StartService("Second");
+            var client = OpenClient(StartService(1, "First"));
+            int newPort = StartService(1, "Second");
             Assert.True(Ui.WaitFor(() => Items(client, "listView1").Concat(Items(client, "listView2")).Any(i => i.StartsWith("First"))));
             var menu = Field<ToolStripMenuItem>(client, "propertiesSubMenu");
 

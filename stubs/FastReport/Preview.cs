@@ -38,24 +38,11 @@ namespace FastReport
     /// <summary>The settings are global to the process: every instance edits the same ones.</summary>
     public class EnvironmentSettings
     {
-        internal static readonly EnvironmentSettings Current = new EnvironmentSettings(true);
-        private readonly PreviewSettings _previewSettings;
-        private readonly ReportSettings _reportSettings;
+        private static readonly PreviewSettings SharedPreviewSettings = new PreviewSettings { Text = "Preview", ShowInTaskbar = true };
+        private static readonly ReportSettings SharedReportSettings = new ReportSettings { ShowProgress = true };
 
-        public EnvironmentSettings()
-        {
-            _previewSettings = Current._previewSettings;
-            _reportSettings = Current._reportSettings;
-        }
-
-        private EnvironmentSettings(bool first)
-        {
-            _previewSettings = new PreviewSettings { Text = "Preview", ShowInTaskbar = true };
-            _reportSettings = new ReportSettings { ShowProgress = true };
-        }
-
-        public PreviewSettings PreviewSettings { get { return _previewSettings; } }
-        public ReportSettings ReportSettings { get { return _reportSettings; } }
+        public PreviewSettings PreviewSettings { get { return SharedPreviewSettings; } }
+        public ReportSettings ReportSettings { get { return SharedReportSettings; } }
     }
 
     public class PreviewControl : UserControl

@@ -99,7 +99,7 @@ namespace FastReport
         /// </summary>
         public void Show(bool modal, IWin32Window owner)
         {
-            var settings = EnvironmentSettings.Current.PreviewSettings;
+            var settings = new EnvironmentSettings().PreviewSettings;
             Preview = new PreviewControl(this) { Dock = DockStyle.Fill };
             var form = new Form { Text = settings.Text, ShowInTaskbar = settings.ShowInTaskbar, Size = new System.Drawing.Size(800, 600) };
             form.Controls.Add(Preview);

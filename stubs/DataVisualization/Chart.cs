@@ -1,7 +1,8 @@
 // Stand-in for the chart control: a plain painter of the model (each area at its position, line
 // series as polylines over the X view, range bars as horizontal bars in lanes over the Y view) and
-// zoom by dragging the mouse across an area whose cursor allows user selection. No labels,
-// legend, grid or styles.
+// zoom by dragging the mouse across an area whose cursor allows user selection; it repaints
+// whenever its areas, series, points, axis ranges or views change. No labels, legend, grid or
+// styles.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,8 +18,8 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
         public Chart()
         {
-            ChartAreas = new ChartAreaCollection();
-            Series = new SeriesCollection();
+            ChartAreas = new ChartAreaCollection { Changed = Invalidate };
+            Series = new SeriesCollection { Changed = Invalidate };
             Legends = new List<Legend>();
             Titles = new List<Title>();
             DoubleBuffered = true;

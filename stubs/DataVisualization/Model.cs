@@ -62,11 +62,14 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
     /// <summary>
     /// The visible range of an axis: Position and Size are NaN until zoomed. Zoom saves the view it
-    /// replaces and ZoomReset goes back to it; with none saved the view is cleared.
+    /// replaces and ZoomReset goes back to it; with none saved the view is cleared. A change of
+    /// Position or Size, or of its axis's Minimum or Maximum, is told to the chart through Changed.
     /// </summary>
     public class AxisScaleView
     {
         private readonly Stack<double[]> _saved = new Stack<double[]>();
+        private double _position, _size;
+        internal Action Changed;
 
         public AxisScaleView()
         {
@@ -74,8 +77,8 @@ namespace System.Windows.Forms.DataVisualization.Charting
             Size = double.NaN;
         }
 
-        public double Position { get; set; }
-        public double Size { get; set; }
+        public double Position { get { return _position; } set { _position = value; if (Changed != null) Changed(); } }
+        public double Size { get { return _size; } set { _size = value; if (Changed != null) Changed(); } }
         public DateTimeIntervalType SizeType { get; set; }
         public DateTimeIntervalType SmallScrollSizeType { get; set; }
         public double SmallScrollSize { get; set; }
@@ -139,10 +142,10 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
     public class Axis
     {
+        private double _minimum = double.NaN, _maximum = double.NaN;
+
         public Axis()
         {
-            Minimum = double.NaN;
-            Maximum = double.NaN;
             ScaleView = new AxisScaleView();
             LabelStyle = new LabelStyle();
             MajorGrid = new Grid();
@@ -153,8 +156,8 @@ namespace System.Windows.Forms.DataVisualization.Charting
             LineWidth = 1;
         }
 
-        public double Minimum { get; set; }
-        public double Maximum { get; set; }
+        public double Minimum { get { return _minimum; } set { _minimum = value; if (ScaleView.Changed != null) ScaleView.Changed(); } }
+        public double Maximum { get { return _maximum; } set { _maximum = value; if (ScaleView.Changed != null) ScaleView.Changed(); } }
         public double Crossing { get; set; }
         public AxisScaleView ScaleView { get; private set; }
         public LabelStyle LabelStyle { get; set; }
@@ -262,6 +265,8 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
     public class DataPointCollection : List<DataPoint>
     {
+        internal Action Changed;
+
         /// <summary>DateTime values are stored as OLE Automation dates, other values as doubles.</summary>
         public DataPoint AddXY(object xValue, params object[] yValue)
         {
@@ -270,6 +275,8 @@ namespace System.Windows.Forms.DataVisualization.Charting
                 yValues[i] = ToDouble(yValue[i]);
             var point = new DataPoint(ToDouble(xValue), yValues);
             Add(point);
+            if (Changed != null)
+                Changed();
             return point;
         }
 
@@ -338,8 +345,11 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public string Text { get; set; }
     }
 
+    /// <summary>Tells its chart of each area added or removed, and hands the chart's Changed to the area's views.</summary>
     public class ChartAreaCollection : List<ChartArea>
     {
+        internal Action Changed;
+
         public ChartArea this[string name]
         {
             get { return Find(a => a.Name == name); }
@@ -351,10 +361,27 @@ namespace System.Windows.Forms.DataVisualization.Charting
             Add(area);
             return area;
         }
+
+        public new void Add(ChartArea area)
+        {
+            foreach (Axis axis in new[] { area.AxisX, area.AxisX2, area.AxisY, area.AxisY2 })
+                axis.ScaleView.Changed = Changed;
+            base.Add(area);
+            Changed();
+        }
+
+        public new void RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+            Changed();
+        }
     }
 
+    /// <summary>Tells its chart of each series added and of Clear, and hands the chart's Changed to the series' points.</summary>
     public class SeriesCollection : List<Series>
     {
+        internal Action Changed;
+
         public Series this[string name]
         {
             get { return Find(s => s.Name == name); }
@@ -365,6 +392,19 @@ namespace System.Windows.Forms.DataVisualization.Charting
             var series = new Series(name);
             Add(series);
             return series;
+        }
+
+        public new void Add(Series series)
+        {
+            series.Points.Changed = Changed;
+            base.Add(series);
+            Changed();
+        }
+
+        public new void Clear()
+        {
+            base.Clear();
+            Changed();
         }
     }
 }

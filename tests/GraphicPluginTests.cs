@@ -237,6 +237,7 @@ namespace Tests
             start.Value = LocalStart.AddHours(3);
             Assert.Equal("2026-12-01 03:00:00", form._StartTime);
             Assert.Equal(Time(6), chart.ChartAreas["Default"].AxisX.Minimum);
+            Assert.All(chart.ChartAreas.Where(a => a.Name != "Range"), a => Assert.Equal(Time(6), a.AxisX.Minimum));
             Assert.Equal(Time(6), chart.Series["Топливо, л"].Points[1].XValue);
 
             var seen = Ui.AnswerDialogs(() => start.Value = LocalEnd.AddHours(1), "Ошибка");

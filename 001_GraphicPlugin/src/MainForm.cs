@@ -710,6 +710,11 @@ namespace GraphicPlugin
             RectangleF positionX1 = chart1.ChartAreas["Default"].Position.ToRectangleF();
             RectangleF innerPositionX1 = chart1.ChartAreas["Default"].InnerPlotPosition.ToRectangleF();
 
+            // The upper area is fixed to the chosen period before the loop below, since CreateYAxis
+            // copies its X range into the areas it adds.
+			chart1.ChartAreas["Default"].AxisX.Minimum = MinTime.ToOADate();
+            chart1.ChartAreas["Default"].AxisX.Maximum = MaxTime.ToOADate();
+
             int n_nonDigObj = 0;
             cur_numseries = 0;
 
@@ -803,10 +808,8 @@ namespace GraphicPlugin
 				chart1.ChartAreas["Range"].AxisY.LabelStyle.ForeColor = Color.White;
 			}
 
-			// Both areas are fixed to the chosen period; the Range area shows time on its Y axis
+			// The Range area is fixed to the chosen period too; it shows time on its Y axis
 			// because RangeBar bars are horizontal.
-			chart1.ChartAreas["Default"].AxisX.Minimum = MinTime.ToOADate();
-            chart1.ChartAreas["Default"].AxisX.Maximum = MaxTime.ToOADate();
             chart1.ChartAreas["Range"].AxisY.Minimum = MinTime.ToOADate();
             chart1.ChartAreas["Range"].AxisY.Maximum = MaxTime.ToOADate();
 

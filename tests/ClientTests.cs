@@ -81,6 +81,10 @@ namespace Tests
         private const string OneWaitingTask = "<data><command>tasks</command><params><task><name>T</name><unic>1</unic><status>0</status>" +
                                               "<setDate>01.12.2026 10:00:00</setDate><startDate/><endDate/><resultWork/></task></params></data>";
 
+        private const string OneFailedTask = "<data><command>tasks</command><params><task><name>T</name><unic>1</unic><status>2</status>" +
+                                             "<setDate>01.12.2026 10:00:00</setDate><startDate>01.12.2026 10:00:00</startDate>" +
+                                             "<endDate>01.12.2026 10:01:00</endDate><resultWork>Нет данных</resultWork><error>true</error></task></params></data>";
+
         [Fact]
         public void StartsAndConnects()
         {
@@ -200,10 +204,16 @@ namespace Tests
                 peer.GetStream().Write(message, 20, message.Length - 20);
                 Assert.True(Ui.WaitFor(() => Items(client, "listView1").SequenceEqual(new[] { "T|Ожидание" })));
 
-                // The service closing the connection stops the reading; what was shown stays.
+                // So is one whose length is split; a finished task that failed shows as an error.
+                message = Frame(OneFailedTask);
+                peer.GetStream().Write(message, 0, 4);
+                Thread.Sleep(300);
+                peer.GetStream().Write(message, 4, message.Length - 4);
+                Assert.True(Ui.WaitFor(() => Items(client, "listView2").SequenceEqual(new[] { "T|Ошибка" })));
+
+                // The service closing the connection stops the reading, and the client shows it is disconnected.
                 peer.Close();
-                Assert.True(Ui.WaitFor(() => Field<TcpClient>(client, "_client") == null));
-                Assert.Equal(new[] { "T|Ожидание" }, Items(client, "listView1"));
+                Assert.True(Ui.WaitFor(() => Field<TcpClient>(client, "_client") == null && Status(client) == "Соединение разорвано."));
             }
             client.Close();
 

@@ -133,10 +133,10 @@ namespace GraphPlugin
                     _current = value; 
                     Persent = (int)((double)_current / (double)Count * 100);
                     TimeSpan ts = DateTime.Now.Subtract (Date);
-                    if (ts.Seconds <= 0)
+                    if ((int) ts.TotalSeconds <= 0)
                         return;
                     Date = DateTime.Now;
-                    Speed = (_current - _prev) / ts.Seconds; 
+                    Speed = (_current - _prev) / (int) ts.TotalSeconds; 
                     _prev = _current;
                 }
             }
@@ -206,6 +206,8 @@ namespace GraphPlugin
                 r = stream.Read (data, 0, 8);
                 if (r == 0)
                     throw new InvalidDataException ();
+                for (var n = r; (r < 8) && (n > 0); r += n)
+                    n = stream.Read (data, r, 8 - r);
                 if (r != 8) //сообщение чета кривое!
                     return string.Empty;
                 var l = int.Parse (Encoding.UTF8.GetString (data, 0, r).Trim ());
@@ -223,6 +225,9 @@ namespace GraphPlugin
             } catch (InvalidDataException)
             {
                 throw;
+            } catch (IOException) when (!_stopRead)
+            {
+                throw new InvalidDataException ();
             } catch (Exception)
             {
                 return string.Empty;
@@ -292,6 +297,8 @@ namespace GraphPlugin
                 }
                 catch (InvalidDataException)
                 {
+                    if (!_stopRead)
+                        BeginInvoke (new MethodInvoker (() => { if (_isConnected) connectButton.PerformClick (); }));
                     CloseClient();
                     break;
                 } catch
@@ -353,7 +360,7 @@ namespace GraphPlugin
 
             case "2":
                 bool flag;
-                Boolean.TryParse (message["endDate"].InnerText, out flag);
+                Boolean.TryParse (message["error"].InnerText, out flag);
                 item.SubItems.Add (flag ? "Ошибка" : "Успех");
                 item.SubItems.Add (message["startDate"].InnerText);
                 item.SubItems.Add (message["endDate"].InnerText);

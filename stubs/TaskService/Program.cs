@@ -1,7 +1,8 @@
 // Stand-in for the data-loading task service GraphPlugin's client connects to; it loads nothing.
 // It queues the tasks named on its command line and on the lines of its standard input, runs them
 // one at a time for a set number of seconds each, and sends every authorized client the task list
-// whenever it changes. A message is 8 ASCII digits giving the payload's length, then the payload:
+// whenever it changes; a task's error flag is always false, since a task that loads nothing can't
+// fail. A message is 8 ASCII digits giving the payload's length, then the payload:
 // the Base64 of UTF-8 XML.
 // Usage: TaskService.exe [--port 10400] [--seconds 5] [task ...]
 using System;
@@ -106,7 +107,7 @@ namespace TaskService
             var message = new XElement("data", new XElement("command", "tasks"), new XElement("params",
                 Tasks.Select(t => new XElement("task", new XElement("name", t.Name), new XElement("unic", t.Unic),
                     new XElement("status", t.Status), new XElement("setDate", t.SetDate), new XElement("startDate", t.StartDate),
-                    new XElement("endDate", t.EndDate), new XElement("resultWork", t.ResultWork)))));
+                    new XElement("endDate", t.EndDate), new XElement("resultWork", t.ResultWork), new XElement("error", false)))));
             var payload = Encoding.ASCII.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(message.ToString(SaveOptions.DisableFormatting))));
             var header = Encoding.ASCII.GetBytes(payload.Length.ToString("D8"));
             try

@@ -349,6 +349,7 @@ namespace ReportPlugin
         {
             Form settingsForm = new Form();
             settingsForm.ShowDialog();
+            settingsForm.Dispose();
             return 0;
         }
 

@@ -161,6 +161,10 @@ namespace Tests
             Assert.Equal(SeriesChartType.RangeBar, chart.Series["Насос"].ChartType);
             Assert.Equal(LocalStart.ToOADate(), chart.ChartAreas["Default"].AxisX.Minimum);
             Assert.Equal(LocalEnd.ToOADate(), chart.ChartAreas["Range"].AxisY.Maximum);
+
+            // SQL whose Base64 holds a '+' reaches the server as written.
+            var names = form.GetDataSetTableByQuery("SELECT name FROM object WHERE object_id <> 102 AND object_id > 100");
+            Assert.Equal("Трактор", Assert.Single(names.Rows.Cast<System.Data.DataRow>())["name"]);
         }
 
         [Fact]

@@ -154,7 +154,10 @@ namespace GraphicPlugin
                     names.Add(Convert.ToString(row["name"]));
                 }
                 if (duplicate.Length > 0)
+                {
                     MessageBox.Show("Обнаружены датчики с одинаковыми именами (" + duplicate + ")\r\nПостроение графика невозможно.", "Ошибка");
+                    form.Dispose();
+                }
                 else
                     form.Show();
             }
@@ -164,7 +167,8 @@ namespace GraphicPlugin
         public int ShowSettings()
         {
             // Shows an empty dialog and always returns 0.
-            new Form().ShowDialog();
+            using (Form settingsForm = new Form())
+                settingsForm.ShowDialog();
             return 0;
         }
 

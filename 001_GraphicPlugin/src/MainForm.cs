@@ -70,20 +70,27 @@ namespace GraphicPlugin
         {
             WebRequest req = WebRequest.Create(Url + "?" + Data);
             System.IO.StreamReader sr = new System.IO.StreamReader(req.GetResponse().GetResponseStream());
-            string result = sr.ReadToEnd();
-            sr.Close();
+            string result;
+            try
+            {
+                result = sr.ReadToEnd();
+            }
+            finally
+            {
+                sr.Close();
+            }
             return result;
         }
 
         /// <summary>
-        /// The SQL text is sent Base64-encoded as the script parameter, so quotes and spaces do not
-        /// need URL escaping; ASCII encoding means non-ASCII characters do not survive.
+        /// The SQL text is sent Base64-encoded as the script parameter, and the Base64's '+', '/'
+        /// and '=' are URL-escaped; ASCII encoding means non-ASCII characters do not survive.
         /// </summary>
         public string GetDataSetXmlByQuery(string strTable, string strSql)
         {
             string strEncodedSql = Convert.ToBase64String(Encoding.ASCII.GetBytes(strSql));
             string str_url = _HttpHost + ":" + _HttpPort + "/";
-            string str_serach = "dataset=DataSet&table=" + strTable + "&script=" + strEncodedSql;
+            string str_serach = "dataset=DataSet&table=" + strTable + "&script=" + Uri.EscapeDataString(strEncodedSql);
             return HTTP_GET(str_url, str_serach);
         }
 

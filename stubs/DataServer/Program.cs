@@ -45,7 +45,7 @@ namespace DataServer
             }
         }
 
-        // The query is split by hand: Base64's '+' must not turn into a space.
+        // Each query value is URL-decoded as a web server decodes a query string: '+' is a space.
         private static byte[] Answer(string connectionString, string rawUrl)
         {
             string dataSetName = "DataSet", tableName = "Table", script = "";
@@ -54,7 +54,7 @@ namespace DataServer
             {
                 int eq = pair.IndexOf('=');
                 if (eq < 0) continue;
-                string name = pair.Substring(0, eq), value = Uri.UnescapeDataString(pair.Substring(eq + 1));
+                string name = pair.Substring(0, eq), value = WebUtility.UrlDecode(pair.Substring(eq + 1));
                 if (name == "dataset") dataSetName = value;
                 else if (name == "table") tableName = value;
                 else if (name == "script") script = Encoding.ASCII.GetString(Convert.FromBase64String(value));

@@ -90,8 +90,8 @@ namespace GraphicPlugin
         {
             string strEncodedSql = Convert.ToBase64String(Encoding.ASCII.GetBytes(strSql));
             string str_url = _HttpHost + ":" + _HttpPort + "/";
-            string str_serach = "dataset=DataSet&table=" + strTable + "&script=" + Uri.EscapeDataString(strEncodedSql);
-            return HTTP_GET(str_url, str_serach);
+            string str_search = "dataset=DataSet&table=" + strTable + "&script=" + Uri.EscapeDataString(strEncodedSql);
+            return HTTP_GET(str_url, str_search);
         }
 
         /// <summary>
@@ -258,9 +258,8 @@ namespace GraphicPlugin
 
             foreach (DataRow row in tbl.Rows) {
                 string strUnit = Convert.ToString(row["unit_name"]);
-                string strDevSerial = "";
 
-                checkBoxComboBox1.Items.Add(new ListObject(Convert.ToString(row["name"]) + strDevSerial, Convert.ToInt32(row["detector_id"]), Convert.ToInt32(row["type"]), strUnit, GetColorByIndex(i)));
+                checkBoxComboBox1.Items.Add(new ListObject(Convert.ToString(row["name"]), Convert.ToInt32(row["detector_id"]), Convert.ToInt32(row["type"]), strUnit, GetColorByIndex(i)));
 
                 bool bIsSelected = false;
 
@@ -350,7 +349,6 @@ namespace GraphicPlugin
             if (updateDetectorList) return false;
             updateDetectorList = true;
 
-            bool bRet = true;
             _SelectedDetectors = new List<ListObject>();
             int n_ad = 0, n_dd = 0;
 
@@ -391,7 +389,7 @@ namespace GraphicPlugin
             }
 
             updateDetectorList = false;
-            return bRet;
+            return true;
         }
 
         /// <summary>
@@ -455,7 +453,7 @@ namespace GraphicPlugin
         /// </summary>
         private bool IsDigitalType(int nType)
         {
-            if (nType == 0 || nType == 6) return true;
+            if (nType == (int)DETECTOR_TYPE.DETECTOR_TYPE_DIGITAL || nType == (int)DETECTOR_TYPE.DETECTOR_TYPE_MECHANISM) return true;
 
             return false;
         }
@@ -507,15 +505,15 @@ namespace GraphicPlugin
             foreach (ListObject obj in _SelectedDetectors) {
                 series = new System.Windows.Forms.DataVisualization.Charting.Series();
 
-                if (IsDigitalType((obj as ListObject).Type))
+                if (IsDigitalType(obj.Type))
                 {
                     series.ChartArea = "Range";
                     series.ChartType = System.Windows.Forms.DataVisualization.Charting.SeriesChartType.RangeBar;
                     series.BorderWidth = 1;
                     series.Legend = "Default";
-                    series.Name = (obj as ListObject).Name;
+                    series.Name = obj.Name;
                     series.YValuesPerPoint = 2;
-                    series.Color = Color.FromArgb(192, (int)((obj as ListObject).Color.R), (int)((obj as ListObject).Color.G), (int)((obj as ListObject).Color.B));
+                    series.Color = Color.FromArgb(192, obj.Color.R, obj.Color.G, obj.Color.B);
                     series.IsVisibleInLegend = false;
                     series["DrawSideBySide"] = "false";
                     n_dd++;
@@ -528,14 +526,14 @@ namespace GraphicPlugin
                     series.BorderWidth = 1;
                     series.Legend = "Default";
 
-                    string strN = (obj as ListObject).Name;
+                    string strN = obj.Name;
 
-                    if ((obj as ListObject).Unit.Length > 0)
-                        strN = strN + ", " + (obj as ListObject).Unit;
+                    if (obj.Unit.Length > 0)
+                        strN = strN + ", " + obj.Unit;
 
                     series.Name = strN;
                     series.ToolTip = "#VALX{dd.MM.yyyy HH:mm:ss}: #VAL";
-                    series.Color = (obj as ListObject).Color;
+                    series.Color = obj.Color;
                     n_ad++;
                 }
                 chart1.Series.Add(series);
@@ -612,10 +610,10 @@ namespace GraphicPlugin
 
                     if (!bIsDigital)
                     {
-                        // Type 7 starts its line at its own first timestamp with zero; other
+                        // A speed sensor starts its line at its own first timestamp with zero; other
                         // analogue types repeat their first value at MinTime, so the line reaches
                         // the left edge of the period.
-                        if (nDetectorType == 7)
+                        if (nDetectorType == (int)DETECTOR_TYPE.DETECTOR_TYPE_SPEED)
                         {
                             (chart1.Series[cur_numseries]).Points.AddXY(dt.ToOADate(), 0);
                         }
@@ -674,7 +672,7 @@ namespace GraphicPlugin
             {
                 System.Windows.Forms.DataVisualization.Charting.Series series1 = (chart1.Series[cur_numseries]);
 
-                if (!IsDigitalType((obj as ListObject).Type))
+                if (!IsDigitalType(obj.Type))
                 {
                     if (series1.Points.Count == 0)
                     {
@@ -702,7 +700,7 @@ namespace GraphicPlugin
                         // so its name still labels a lane.
                         series1.Points.AddXY(n_NewSeries + 1, MinTime.ToOADate(), MaxTime.ToOADate());
                         series1.Color = System.Drawing.Color.Transparent;
-                        series1.Points[0].AxisLabel = (obj as ListObject).Name;
+                        series1.Points[0].AxisLabel = obj.Name;
                         n_NewSeries++;
                     }
                 }
@@ -728,7 +726,7 @@ namespace GraphicPlugin
             foreach (ListObject obj in _SelectedDetectors) {
                 System.Windows.Forms.DataVisualization.Charting.Series curr_series = (chart1.Series[cur_numseries]);
 
-                if (!IsDigitalType((obj as ListObject).Type)) {
+                if (!IsDigitalType(obj.Type)) {
                     if (n_nonDigObj == 0) {
                         chart1.ChartAreas["Default"].AxisY.LineWidth = 1;
                         chart1.ChartAreas["Default"].AxisY.LineColor = Color.FromArgb(95, 105, 108);
@@ -752,10 +750,10 @@ namespace GraphicPlugin
                         curr_series.YAxisType = System.Windows.Forms.DataVisualization.Charting.AxisType.Secondary;
                     }
                     else if (n_nonDigObj == 2) {
-                        CreateYAxis(chart1, chart1.ChartAreas["Default"], curr_series, (obj as ListObject).Unit, (new_size - 5), 0, true, true);
+                        CreateYAxis(chart1, chart1.ChartAreas["Default"], curr_series, obj.Unit, (new_size - 5), 0, true, true);
                     }
                     else if (n_nonDigObj == 3) {
-                        CreateYAxis(chart1, chart1.ChartAreas["Default"], curr_series, (obj as ListObject).Unit, (new_size - 5), 0, false, true);
+                        CreateYAxis(chart1, chart1.ChartAreas["Default"], curr_series, obj.Unit, (new_size - 5), 0, false, true);
                     }
                     nTotalSize -= 5;
                     n_nonDigObj++;

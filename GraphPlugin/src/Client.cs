@@ -124,14 +124,14 @@ namespace GraphPlugin
             }
 
             public int Count { get; set; }
-            public int Persent { get; set; }
+            public int Percent { get; set; }
             public int Current
             {
                 get { return _current; }
                 set
                 {
                     _current = value; 
-                    Persent = (int)((double)_current / (double)Count * 100);
+                    Percent = (int)((double)_current / Count * 100);
                     TimeSpan ts = DateTime.Now.Subtract (Date);
                     if ((int) ts.TotalSeconds <= 0)
                         return;
@@ -146,9 +146,9 @@ namespace GraphPlugin
 
         #region Methods
 
-        private void Button1Click (object sender, EventArgs e)
+        private void ConnectButtonClick (object sender, EventArgs e)
         {
-            if (InterectWithService (!_isConnected) && (!_isConnected))
+            if (InteractWithService (!_isConnected) && (!_isConnected))
             {
                 connectButton.BackgroundImage = Properties.Resources.connect;
                 _isConnected = true;
@@ -168,7 +168,7 @@ namespace GraphPlugin
         }
         #region Controlling
 
-        private bool InterectWithService(bool connect)
+        private bool InteractWithService(bool connect)
         {
             CloseConnection ();
             if (!connect)
@@ -183,7 +183,7 @@ namespace GraphPlugin
             }
             _stopRead = false;
             WriteToStream (_client.GetStream (), "<data><command>authorize</command><params>infoTask</params></data>");
-            _readThread = new Thread (OnReciveRun);
+            _readThread = new Thread (OnReceiveRun);
             _readThread.Start ();
             return true;
         }
@@ -253,7 +253,7 @@ namespace GraphPlugin
             _client = null;
         }
 
-        private void OnReciveRun()
+        private void OnReceiveRun()
         {
             while (true) {
                 if (_stopRead)
@@ -272,8 +272,8 @@ namespace GraphPlugin
                         ThreadFunction (document.DocumentElement["params"].ChildNodes, listView2, ClearInfoView);
                         foreach (XmlNode node in document.DocumentElement["params"].ChildNodes)
                         {
-                            command = node["status"].InnerText;
-                            switch (command)
+                            var status = node["status"].InnerText;
+                            switch (status)
                             {
                             case "0":
                                 ThreadFunction (GetItem ("Warning", node), listView1, AddInfoToView);
@@ -286,7 +286,7 @@ namespace GraphPlugin
                                 break;
 
                             case "2":
-                                ThreadFunction (node["unic"].InnerText, listView1, RemoveInfofromView);
+                                ThreadFunction (node["unic"].InnerText, listView1, RemoveInfoFromView);
                                 ThreadFunction (GetItem ("Warning", node), listView2, AddInfoToView);
                                 break;
                             }
@@ -344,8 +344,8 @@ namespace GraphPlugin
             }
             var item = new ListViewItem (message["name"].InnerText){ForeColor = color, Name = message["unic"].InnerText};
 
-            var command = message["status"].InnerText;
-            switch (command)
+            var status = message["status"].InnerText;
+            switch (status)
             {
             case "0":
                 item.SubItems.Add ("Ожидание");
@@ -387,7 +387,7 @@ namespace GraphPlugin
 
         #region Data Functions
 
-        private static void RemoveInfofromView(object info, Control control)
+        private static void RemoveInfoFromView(object info, Control control)
         {
             if (info == null)
                 return;
@@ -487,7 +487,7 @@ namespace GraphPlugin
 
         private void ClientFormClosing(object sender, FormClosingEventArgs e)
         {
-            InterectWithService (false);
+            InteractWithService (false);
         }
 
         private void ExitSubMenuClick(object sender, EventArgs e)
@@ -613,7 +613,7 @@ namespace GraphPlugin
             connectButton.TabIndex = 9;
             connectButton.Tag = "0";
             connectButton.UseVisualStyleBackColor = true;
-            connectButton.Click += Button1Click;
+            connectButton.Click += ConnectButtonClick;
             // menuStrip1
             menuStrip1.AutoSize = false;
             menuStrip1.Items.AddRange (new ToolStripItem[] { fileMenu, settingsMenu, help });

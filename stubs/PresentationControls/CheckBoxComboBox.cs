@@ -29,11 +29,15 @@ namespace PresentationControls
     {
         private readonly List<CheckBoxComboBoxItem> _checkBoxItems = new List<CheckBoxComboBoxItem>();
         private readonly ToolStripDropDown _dropDown = new ToolStripDropDown { AutoSize = true };
+        private readonly FlowLayoutPanel _panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
+        private readonly ToolStripControlHost _host;
 
         public CheckBoxComboBox()
         {
             CheckBoxProperties = new CheckBoxProperties();
             DrawMode = DrawMode.OwnerDrawFixed;
+            _host = new ToolStripControlHost(_panel) { AutoSize = false };
+            _dropDown.Items.Add(_host);
             _dropDown.Closed += (s, e) => OnDropDownClosed(EventArgs.Empty);
         }
 
@@ -80,17 +84,28 @@ namespace PresentationControls
                 CheckBoxCheckedChanged(sender, e);
         }
 
-        /// <summary>Opens the check boxes in place of the plain list.</summary>
+        /// <summary>Disposes the drop-down, its one host and panel, and the check boxes with the combo box.</summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _dropDown.Dispose();
+                _panel.Dispose();
+                _checkBoxItems.ForEach(c => c.Dispose());
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>Opens the check boxes in place of the plain list, refilling the one panel.</summary>
         protected override void OnDropDown(EventArgs e)
         {
             base.OnDropDown(e);
             BeginInvoke((MethodInvoker)delegate
             {
                 DroppedDown = false;
-                _dropDown.Items.Clear();
-                var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true, Width = Width, Height = Math.Max(40, DropDownHeight) };
-                panel.Controls.AddRange(CheckBoxItems.ToArray());
-                _dropDown.Items.Add(new ToolStripControlHost(panel) { AutoSize = false, Size = panel.Size });
+                _panel.Size = _host.Size = new Size(Width, Math.Max(40, DropDownHeight));
+                _panel.Controls.Clear();
+                _panel.Controls.AddRange(CheckBoxItems.ToArray());
                 _dropDown.Show(this, 0, Height);
             });
         }
